@@ -22,14 +22,12 @@ namespace SellaVia.Data.WPF
 		System.Windows.Controls.TreeViewItem clickSource = null;
 		System.Windows.Controls.TreeViewItem currentDragDropContainer = null;
 		TreeViewItemViewModel currentTreeViewItemViewModel = null;
-		DragAdorner adorner = null;
+		MoveItemAdorner adorner = null;
 
 		double dragAdornerOpacity = 0.5;
 
 		System.Windows.Point lastMouseDown;
 		TreeViewItemViewModel _targetItem;
-
-		System.Windows.Point ptMouseDown;
 
 		bool isMouseDoubleClickLock = false;
 
@@ -682,25 +680,19 @@ namespace SellaVia.Data.WPF
 			{
 				// this gets the mouse position relative to the treeview, so the adorner doesn't need to know anything about the whole adorning story
 				System.Windows.Point currentPosition = MouseUtilities.GetMousePosition(ProjectTreeView);
-				adorner.SetOffsets(currentPosition.X - ptMouseDown.X, currentPosition.Y - ptMouseDown.Y);
+				adorner.SetOffset(currentPosition.X, currentPosition.Y);
 				adorner.Visibility = System.Windows.Visibility.Visible;
 			}
 		}
 
 		System.Windows.Documents.AdornerLayer InitializeAdornerLayer(System.Windows.Controls.TreeViewItem itemToDrag)
 		{
-			// we use the original content to generate the drag shadow effect
-			System.Windows.Media.VisualBrush b = new System.Windows.Media.VisualBrush(itemToDrag);
-
 			// create the adorner
-			adorner = new DragAdorner(this.ProjectTreeView, itemToDrag.DesiredSize, b);
+			adorner = new MoveItemAdorner(this.ProjectTreeView, itemToDrag);
 			adorner.Opacity = dragAdornerOpacity;
 			System.Windows.Documents.AdornerLayer myAdornerLayer = System.Windows.Documents.AdornerLayer.GetAdornerLayer(ProjectTreeView);
 			myAdornerLayer.Add(adorner);
 
-			// used to determine offset, when the drag adorner is drawn
-			this.ptMouseDown = MouseUtilities.GetMousePosition(itemToDrag);
-			
 			return myAdornerLayer;
 		}
 		#region Find

@@ -524,9 +524,8 @@ namespace SellaVia.Data.WPF
                 if ((newElement is StructureComponent))
                 {
                     newNode = new TreeViewItemViewModel(parent, newElement, newElement.Text, 3, 4);
-                    // Component nodes made here start not editable, and no position numbering or
-                    // selection is applied.
-                    newNode.IsEditable = false;
+                    // No position numbering or selection is applied to component nodes made here.
+                    newNode.IsEditable = true;
                     parent.Items.Insert(index, newNode);
                     StructureComponent structureComponent = (StructureComponent)newElement;
                     foreach (StructureElement element in structureComponent.List)

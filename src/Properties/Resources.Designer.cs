@@ -138,7 +138,7 @@ namespace SellaVia.Data.WPF.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Insert copy.
+        ///   Looks up a localized string similar to {0} - Copy{1}.
         /// </summary>
         internal static string InsertCopy {
             get {
@@ -147,7 +147,7 @@ namespace SellaVia.Data.WPF.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Matches:.
+        ///   Looks up a localized string similar to Matches: {0}.
         /// </summary>
         internal static string Matches {
             get {
