@@ -674,6 +674,38 @@ namespace SellaVia.Data.WPF
 			}
         }
 
+		/// <summary>
+		/// The box shown in edit mode takes the focus once it is laid out, with its text selected.
+		/// </summary>
+		private void ItemTextBox_IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			var textBox = (System.Windows.Controls.TextBox)sender;
+			if ((bool)e.NewValue) textBox.Dispatcher.BeginInvoke((System.Action)(() => { textBox.Focus(); textBox.SelectAll(); }), System.Windows.Threading.DispatcherPriority.Input);
+		}
+
+		private void ItemTextBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			if (e.Key == System.Windows.Input.Key.Return) EndEditMode((System.Windows.Controls.TextBox)sender);
+		}
+
+		private void ItemTextBox_LostFocus(object sender, System.Windows.RoutedEventArgs e)
+		{
+			EndEditMode((System.Windows.Controls.TextBox)sender);
+		}
+
+		/// <summary>
+		/// Writes the box's text to the node, which renames its element, and ends edit mode.
+		/// </summary>
+		void EndEditMode(System.Windows.Controls.TextBox textBox)
+		{
+			var item = textBox.DataContext as TreeViewItemViewModel;
+			if (item != null && item.IsInEditMode)
+			{
+				item.Text = textBox.Text;
+				item.IsInEditMode = false;
+			}
+		}
+
         void UpdateDragAdornerLocation() 
 		{
 			if (null != adorner)
@@ -751,14 +783,18 @@ namespace SellaVia.Data.WPF
 		private SellaVia.WPF.Controlls.LanguageChangeEventHandler m_languageChangedEventHandler = null;
                 
 		/// <summary>
-		/// This callback runs after the value is already stored, so the setter sees an equal value
-		/// and does not resubscribe. Values set through the dependency property are therefore not
-		/// subscribed.
+		/// Runs for every value set, in code, in XAML or by a binding. The handler is detached from
+		/// the old command, so a replaced command no longer notifies this control, and joined to
+		/// the new one.
 		/// </summary>
 		private static void LanguageCommand(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
 		{
 			var view = d as ProjectExplorer;
-			if (view != null) view.LanguageChangeCommand = e.NewValue as SellaVia.WPF.Controlls.ILanguageChangeCommand;
+			if (view == null) return;
+			var oldCommand = e.OldValue as SellaVia.WPF.Controlls.ILanguageChangeCommand;
+			if (oldCommand != null) oldCommand.Executed -= view.m_languageChangedEventHandler;
+			var newCommand = e.NewValue as SellaVia.WPF.Controlls.ILanguageChangeCommand;
+			if (newCommand != null) newCommand.Executed += view.m_languageChangedEventHandler;
 		}
 
         public SellaVia.WPF.Controlls.ILanguageChangeCommand LanguageChangeCommand
@@ -769,14 +805,7 @@ namespace SellaVia.Data.WPF
             }
             set
             {
-                // The handler is detached from the old command before switching. This keeps a
-                // replaced command from still notifying this control.
-                if (value != this.LanguageChangeCommand)
-                {
-                    if (this.LanguageChangeCommand != null) this.LanguageChangeCommand.Executed -= m_languageChangedEventHandler;
-                    this.SetValue(LanguageChangeCommandProperty, value);
-                    if (value != null) value.Executed += m_languageChangedEventHandler;
-                }
+                this.SetValue(LanguageChangeCommandProperty, value);
             }
         }
 
