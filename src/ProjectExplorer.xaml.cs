@@ -44,6 +44,8 @@ namespace SellaVia.Data.WPF
 			ToolBarCommands.NewPosition = new SellaVia.WPF.Controlls.DelegateCommand(newPosition_Executed, new_CanExecute);
 
             this.InitializeComponent();
+            this.TopToolBar.DataContext = new ToolBarViewModel();
+            this.ProjectTreeViewContextMenu.DataContext = new ContextMenuViewModel();
             m_languageChangedEventHandler = new SellaVia.WPF.Controlls.LanguageChangeEventHandler(OnLanguageChanged);
 
 			// Context-menu commands are routed to the tree, so the CanExecute handlers see its

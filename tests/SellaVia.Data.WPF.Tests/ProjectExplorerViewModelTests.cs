@@ -273,5 +273,24 @@ namespace SellaVia.Data.WPF.Tests
 
             Assert.EndsWith("/Component.ico", node.ImageSource);
         }
+
+        [Fact]
+        public void EveryIconTheToolBarMenuAndTreeShowIsShipped()
+        {
+            var shipped = new HashSet<string>();
+            var assembly = typeof(ImageSourceProvider).Assembly;
+            using (var reader = new System.Resources.ResourceReader(assembly.GetManifestResourceStream("SellaVia.Data.WPF.g.resources")))
+            {
+                var entry = reader.GetEnumerator();
+                while (entry.MoveNext()) shipped.Add((string)entry.Key);
+            }
+            var provider = ImageSourceProvider.GetInstance();
+
+            // The toolbar and the context menu show the first seven toolbar icons.
+            foreach (string source in provider.ToolBarImageSources.Take(7).Concat(provider.TreeViewImageSources))
+            {
+                Assert.Contains(source.Substring(source.IndexOf("Images/")).ToLowerInvariant(), shipped);
+            }
+        }
     }
 }
