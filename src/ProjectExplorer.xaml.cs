@@ -362,8 +362,8 @@ namespace SellaVia.Data.WPF
 
 				// The drag shadow is built once per drag from the selected item's container, on
 				// the first enter over an invalid spot. RemoveAdorner clears it on mouse-up or
-				// move.
-				if (null == clickSource)
+				// move. With no item selected there is nothing to show.
+				if (null == clickSource && null != ProjectTreeView.SelectedItem)
 				{
 					clickSource = GetContainerFromItem((TreeViewItemViewModel)ProjectTreeView.SelectedItem);
 					var myAdornerLayer = InitializeAdornerLayer(clickSource);
@@ -486,9 +486,9 @@ namespace SellaVia.Data.WPF
 		{
 			RemoveAdorner();
 
-			// A component target lying under the dragged item aborts the move, which would
-			// otherwise create a cycle.
-			if (targetItem.Element is StructureComponent)
+			// A target lying under the dragged item aborts the move, which would otherwise create
+			// a cycle.
+			if (targetItem.Element is StructureComponent || targetItem.Element is StructurePosition)
 				if (this.IsParentItSelf(targetItem, selectedItem))
 				{
 					SetDragDropEffectsNone();
@@ -599,7 +599,7 @@ namespace SellaVia.Data.WPF
 
 					bool isValidDropTarget = (targetItem != vm.Items[0]) && (targetItem != vm.Items[0].Items[0]) && ((ProjectNodeVisibility != System.Windows.Visibility.Visible) || targetItem != vm.Items[0].Items[1])
 						&& (sourceItem != targetItem) && (targetItem.Parent != sourceItem)
-						&& (!(targetItem.Element is StructureComponent) || !IsParentItSelf(targetItem, sourceItem));
+						&& !IsParentItSelf(targetItem, sourceItem);
 					System.Windows.FrameworkElement element = target as System.Windows.FrameworkElement;
 					// Despite its name this is the row height plus 2, and the ratios below split
 					// it into bands. For a 16-pixel row the divisor is 18. A component gets Before

@@ -371,10 +371,17 @@ namespace SellaVia.Data.WPF
             {
                 // Only nodes below the Positions node are searched. The text is used as a
                 // case-insensitive regular expression, so characters such as brackets take their
-                // regex meaning.
-                for (int i = 0; i < posNode.Items.Count; i++)
+                // regex meaning. Text that is no valid pattern, such as an open bracket, finds
+                // nothing.
+                try
                 {
-                    FindItems(posNode.Items[i], text);
+                    for (int i = 0; i < posNode.Items.Count; i++)
+                    {
+                        FindItems(posNode.Items[i], text);
+                    }
+                }
+                catch (ArgumentException)
+                {
                 }
             }
             CountMatches = findCollection.Count;
@@ -440,6 +447,8 @@ namespace SellaVia.Data.WPF
         {
             // The same collection instance is cleared and refilled, so existing bindings to Items
             // keep receiving the changes.
+            // The old matches belong to the old nodes, so they are dropped with them.
+            ClearFind();
             var newItems = items;
             items = null;
             newItems.Clear();

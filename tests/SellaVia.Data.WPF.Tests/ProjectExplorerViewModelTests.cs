@@ -240,6 +240,10 @@ namespace SellaVia.Data.WPF.Tests
             vm.find("Project");
 
             Assert.Equal(0, vm.CountMatches);
+
+            vm.find("Plate (");
+
+            Assert.Equal(0, vm.CountMatches);
         }
 
         [Fact]
