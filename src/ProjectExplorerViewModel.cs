@@ -445,10 +445,10 @@ namespace SellaVia.Data.WPF
 
         private void CreateNewCollection()
         {
-            // The same collection instance is cleared and refilled, so existing bindings to Items
-            // keep receiving the changes.
             // The old matches belong to the old nodes, so they are dropped with them.
             ClearFind();
+            // The same collection instance is cleared and refilled, so existing bindings to Items
+            // keep receiving the changes.
             var newItems = items;
             items = null;
             newItems.Clear();
