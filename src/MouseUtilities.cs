@@ -34,7 +34,7 @@ namespace SellaVia.Data.WPF
             // (0, 0).
             GetCursorPos(ref mouse);
 
-            return relativeTo.PointFromScreen(new Point((double) mouse.X, (double) mouse.Y));
+            return relativeTo.PointFromScreen(new Point(mouse.X, mouse.Y));
         }
     }
 }

@@ -366,7 +366,7 @@ namespace SellaVia.Data.WPF
 				if (null == clickSource && null != ProjectTreeView.SelectedItem)
 				{
 					clickSource = GetContainerFromItem((TreeViewItemViewModel)ProjectTreeView.SelectedItem);
-					var myAdornerLayer = InitializeAdornerLayer(clickSource);
+					InitializeAdornerLayer(clickSource);
 				}
 			}
 

@@ -199,7 +199,7 @@ namespace SellaVia.Data.WPF
         /// </summary>
         public IList<string> ImageSources
         {
-            get { return ImageSourceProvider.GetInstance().ToolBarImageSources; ; }
+            get { return ImageSourceProvider.GetInstance().ToolBarImageSources; }
         }
 
         public bool ProjectNodeVisibility
@@ -313,7 +313,7 @@ namespace SellaVia.Data.WPF
                 List<int> numbers = new List<int>();
                 
                 //Define the pattern for a insertcopy found in the actual component
-                string pattern = string.Format(@"{0}( *\((?<Count>\d*)\))?$", System.Text.RegularExpressions.Regex.Match(Properties.Resources.InsertCopy, @"\ *-\ *\w*(\ *\w*)*"));
+                string pattern = string.Format(@"{0}( *\((?<Count>\d*)\))?$", Regex.Match(Properties.Resources.InsertCopy, @"\ *-\ *\w*(\ *\w*)*"));
                 // Example: a component holding Beam, the new Beam and copies numbered 1, 2 and 4
                 // gives a count of 4, and the first gap gives 3.
                 foreach (DataElement element in parentComponent.List)
@@ -323,9 +323,7 @@ namespace SellaVia.Data.WPF
                         if (element.Text == newElement.Text) equalDataElements++;
                         else
                         {
-                            var mytext = element.Text;
-                            var regex = new System.Text.RegularExpressions.Regex(pattern);
-                            var match = regex.Match(mytext);
+                            var match = Regex.Match(element.Text, pattern);
                             if (match.Success)
                             {
                                 equalDataElements++;
