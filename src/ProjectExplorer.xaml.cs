@@ -5,7 +5,7 @@ namespace SellaVia.Data.WPF
 	/// </summary>
 	public partial class ProjectExplorer
 	{
-		public static readonly System.Windows.DependencyProperty LanguageChangeCommandProperty = System.Windows.DependencyProperty.Register("LanguageChangeCommand", typeof(SellaVia.WPF.Controlls.ILanguageChangeCommand), typeof(ProjectExplorer), new System.Windows.PropertyMetadata(null, LanguageCommand));
+		public static readonly System.Windows.DependencyProperty LanguageChangeCommandProperty = System.Windows.DependencyProperty.Register("LanguageChangeCommand", typeof(SellaVia.WPF.Controlls.ILanguageChangeCommand), typeof(ProjectExplorer), new System.Windows.PropertyMetadata(null, OnLanguageChangeCommandChanged));
 
 
 		StructureData data;
@@ -468,7 +468,7 @@ namespace SellaVia.Data.WPF
 		/// This walks up from BaseNode's parent to the root. It returns true when CompareNode is
 		/// any strict ancestor. BaseNode itself is never compared.
 		/// </summary>
-		bool IsParentItSelf(TreeViewItemViewModel BaseNode, TreeViewItemViewModel CompareNode)
+		bool HasAncestor(TreeViewItemViewModel BaseNode, TreeViewItemViewModel CompareNode)
 		{
 			TreeViewItemViewModel parentNode = BaseNode.Parent;
 			if (parentNode != null)
@@ -477,7 +477,7 @@ namespace SellaVia.Data.WPF
 				{
 					return true;
 				}
-				else return IsParentItSelf(parentNode, CompareNode);
+				else return HasAncestor(parentNode, CompareNode);
 			}
 			else return false;
 		}
@@ -489,7 +489,7 @@ namespace SellaVia.Data.WPF
 			// A target lying under the dragged item aborts the move, which would otherwise create
 			// a cycle.
 			if (targetItem.Element is StructureComponent || targetItem.Element is StructurePosition)
-				if (this.IsParentItSelf(targetItem, selectedItem))
+				if (this.HasAncestor(targetItem, selectedItem))
 				{
 					SetDragDropEffectsNone();
 					_targetItem = null; return;
@@ -546,11 +546,11 @@ namespace SellaVia.Data.WPF
 		/// be found through its parent's generator. The result is null when any ancestor's children
 		/// have not been generated, such as under a collapsed node.
 		/// </summary>
-		System.Windows.Controls.TreeViewItem GetContainerFromItem(TreeViewItemViewModel stuff)
+		System.Windows.Controls.TreeViewItem GetContainerFromItem(TreeViewItemViewModel item)
 		{
 			System.Collections.Generic.Stack<TreeViewItemViewModel> hierarchy = new System.Collections.Generic.Stack<TreeViewItemViewModel>();
-			hierarchy.Push(stuff);
-			TreeViewItemViewModel parent = stuff.Parent;
+			hierarchy.Push(item);
+			TreeViewItemViewModel parent = item.Parent;
 			while (null != parent)
 			{
 				hierarchy.Push(parent);
@@ -560,8 +560,8 @@ namespace SellaVia.Data.WPF
 			System.Windows.Controls.ItemsControl currentItem = ProjectTreeView;
 			while (hierarchy.Count > 0 && null != currentItem)
 			{
-				TreeViewItemViewModel stuffForLevel = hierarchy.Pop();
-				currentItem = (System.Windows.Controls.ItemsControl)currentItem.ItemContainerGenerator.ContainerFromItem(stuffForLevel);
+				TreeViewItemViewModel itemForLevel = hierarchy.Pop();
+				currentItem = (System.Windows.Controls.ItemsControl)currentItem.ItemContainerGenerator.ContainerFromItem(itemForLevel);
 			}
 
 			return currentItem as System.Windows.Controls.TreeViewItem;
@@ -599,14 +599,14 @@ namespace SellaVia.Data.WPF
 
 					bool isValidDropTarget = (targetItem != vm.Items[0]) && (targetItem != vm.Items[0].Items[0]) && ((ProjectNodeVisibility != System.Windows.Visibility.Visible) || targetItem != vm.Items[0].Items[1])
 						&& (sourceItem != targetItem) && (targetItem.Parent != sourceItem)
-						&& !IsParentItSelf(targetItem, sourceItem);
+						&& !HasAncestor(targetItem, sourceItem);
 					System.Windows.FrameworkElement element = target as System.Windows.FrameworkElement;
-					// Despite its name this is the row height plus 2, and the ratios below split
+					// This is the row height plus 2, and the ratios below split
 					// it into bands. For a 16-pixel row the divisor is 18. A component gets Before
 					// up to Y 6, Insert up to Y 12 and After up to Y 18. Other targets get Before
 					// up to Y 9 and After up to Y 18. Beyond 18 no branch matches, and the
 					// previous DragDropInsertType stays.
-					double oneThird = element.ActualHeight + 2;
+					double rowHeight = element.ActualHeight + 2;
 
 					if (isValidDropTarget)
 					{
@@ -619,26 +619,26 @@ namespace SellaVia.Data.WPF
 						// bands. Dropping into its own parent would leave the tree unchanged.
 						if (targetItem.Element is StructureComponent && !targetItem.Items.Contains(sourceItem))
 						{
-							if ((currentPosition.Y / oneThird) <= (1.0 / 3.0))
+							if ((currentPosition.Y / rowHeight) <= (1.0 / 3.0))
 							{
 								targetItem.DragDropInsertType = EDragDropInsertType.Before;
 							}
-							else if ((currentPosition.Y / oneThird) <= (2.0 / 3.0))
+							else if ((currentPosition.Y / rowHeight) <= (2.0 / 3.0))
 							{
 								targetItem.DragDropInsertType = EDragDropInsertType.Insert;
 							}
-							else if ((currentPosition.Y / oneThird) <= (1))
+							else if ((currentPosition.Y / rowHeight) <= (1))
 							{
 								targetItem.DragDropInsertType = EDragDropInsertType.After;
 							}
 						}
 						else
 						{
-							if ((currentPosition.Y / oneThird) <= (1.0 / 2.0))
+							if ((currentPosition.Y / rowHeight) <= (1.0 / 2.0))
 							{
 								targetItem.DragDropInsertType = EDragDropInsertType.Before;
 							}
-							else if ((currentPosition.Y / oneThird) <= (1))
+							else if ((currentPosition.Y / rowHeight) <= (1))
 							{
 								targetItem.DragDropInsertType = EDragDropInsertType.After;
 							}
@@ -755,8 +755,8 @@ namespace SellaVia.Data.WPF
 			// The current item is deselected first, so the match selection raises a real change
 			// even when no match is found.
 			if (this.ProjectTreeView.SelectedItem != null) ((TreeViewItemViewModel)this.ProjectTreeView.SelectedItem).IsSelected = false;
-			var findedItem = vm.NextFindItem();
-			if (findedItem != null) findedItem.IsSelected = true;
+			var foundItem = vm.NextFindItem();
+			if (foundItem != null) foundItem.IsSelected = true;
 		}
 
 		private void findNext_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
@@ -769,8 +769,8 @@ namespace SellaVia.Data.WPF
 		private void findPrevious_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
 			if (this.ProjectTreeView.SelectedItem != null) ((TreeViewItemViewModel)this.ProjectTreeView.SelectedItem).IsSelected = false;
-			var findedItem = vm.PreviousFindItem();
-			if (findedItem != null) findedItem.IsSelected = true;
+			var foundItem = vm.PreviousFindItem();
+			if (foundItem != null) foundItem.IsSelected = true;
 		}
 
 		private void findPrevious_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
@@ -789,7 +789,7 @@ namespace SellaVia.Data.WPF
 		/// the old command, so a replaced command no longer notifies this control, and joined to
 		/// the new one.
 		/// </summary>
-		private static void LanguageCommand(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		private static void OnLanguageChangeCommandChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
 		{
 			var view = d as ProjectExplorer;
 			if (view == null) return;
