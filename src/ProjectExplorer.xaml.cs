@@ -488,12 +488,11 @@ namespace SellaVia.Data.WPF
 
 			// A target lying under the dragged item aborts the move, which would otherwise create
 			// a cycle.
-			if (targetItem.Element is StructureComponent || targetItem.Element is StructurePosition)
-				if (this.HasAncestor(targetItem, selectedItem))
-				{
-					SetDragDropEffectsNone();
-					_targetItem = null; return;
-				}
+			if (this.HasAncestor(targetItem, selectedItem))
+			{
+				SetDragDropEffectsNone();
+				_targetItem = null; return;
+			}
 
 			if (targetItem.Element is StructurePosition || ((targetItem.Element is StructureComponent) && (targetItem.DragDropInsertType == EDragDropInsertType.Before || targetItem.DragDropInsertType == EDragDropInsertType.After)))
 			{
